@@ -124,12 +124,13 @@ public class AssemblyCache
     public void SearchExactMatch(string searchPattern, List<String> result)
     {
         InitMetaDataCache();
-        // Unlike ContainsNamespace there is no null check on each entry, so an assembly added
-        // later by FilterDynamicAssemblies, whose value is null, reaches the method call with a
-        // null cache.
+        // An assembly added later by FilterDynamicAssemblies has a null cache and is skipped.
         foreach (AssemblyMetaDataCache tmpCache in assemblyDict.Values)
         {
-            tmpCache.SearchExactMatch(searchPattern, result);
+            if (tmpCache != null)
+            {
+                tmpCache.SearchExactMatch(searchPattern, result);
+            }
         }
     }
 
@@ -138,7 +139,10 @@ public class AssemblyCache
         InitMetaDataCache();
         foreach (AssemblyMetaDataCache tmpCache in assemblyDict.Values)
         {
-            tmpCache.SearchPartialMatch(searchPattern, result);
+            if (tmpCache != null)
+            {
+                tmpCache.SearchPartialMatch(searchPattern, result);
+            }
         }
     }
 
@@ -185,9 +189,9 @@ public class AssemblyCache
             }
         }
 
-        if (assemblyBuilder != null)
+        if ((assemblyBuilder != null) && !(assemblyDict.ContainsKey(assemblyBuilder)))
         {
-            // The builder is added with no metadata. Add throws if the builder is already a key.
+            // The builder is added with no metadata; one that is already a key is skipped.
             assemblyDict.Add(assemblyBuilder, null);
         }
 
