@@ -110,7 +110,7 @@ internal static unsafe class BridgeNative
         }
         if (null == t || null == r || t.IsInstanceOfType(r))
             return r;
-        if (r is Array a)
+        if (r is Array a && t.IsArray)
         {
             Type et = t.GetElementType();
             int[] lengths = Enumerable.Range(0, a.Rank).Select(a.GetLength).ToArray();
