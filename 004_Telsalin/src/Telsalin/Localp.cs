@@ -102,8 +102,9 @@ namespace Telsalin
             long min = 0, max = 0;
             for (ulong i = 0; i < n; ++i)
             {
-                min = Math.Min(min, get_int(p, i));
-                max = Math.Max(max, get_int(p, i));
+                long v = get_int(p, i);
+                min = Math.Min(min, v);
+                max = Math.Max(max, v);
             }
             Interop.ELTYPES eltype = (min >= 0 && max <= 1) ? Interop.ELTYPES.BOOL
                 : (min >= SByte.MinValue && max <= SByte.MaxValue) ? Interop.ELTYPES.INT8
@@ -274,8 +275,9 @@ namespace Telsalin
         {
             if (null == p) return null;
             Pocket* q = reshape(s, p, pock_shape(p));
+            ulong n = fast_bndcalc(p);
             if (p->eltype == Interop.ELTYPES.NESTED)
-                for (ulong i = 0; i < fast_bndcalc(p); ++i)
+                for (ulong i = 0; i < n; ++i)
                     ((Pocket**)pock_data(q))[i] = copy(s, ((Pocket**)pock_data(p))[i]);
             return q;
         }
@@ -287,7 +289,8 @@ namespace Telsalin
         static Pocket* blank(sTelsalinInterfaces* s, Pocket* p, ulong[] shape)
         {
             Pocket* q = new_pocket(s, p->eltype, shape);
-            for (ulong i = 0; i < fast_bndcalc(q); ++i)
+            ulong n = fast_bndcalc(q);
+            for (ulong i = 0; i < n; ++i)
             {
                 if (p->eltype == Interop.ELTYPES.CHAR)
                     ((char*)pock_data(q))[i] = ' ';
