@@ -4,21 +4,21 @@ namespace APLClasses
 {
     /// <summary>
     /// The part of Primitives that all five exported-class libraries share; each adds its own
-    /// static constructor, which sets b for its workspace.
+    /// static constructor, which sets toTelsalin for its workspace.
     /// </summary>
     public partial class Primitives : IDisposable
     {
-        static ToTelsalin b;
-        int d;
+        static ToTelsalin toTelsalin;
+        int handle;
 
         public Primitives()
         {
-            d = b.New();
+            handle = toTelsalin.New();
         }
 
         public void Dispose()
         {
-            b.Release(d);
+            toTelsalin.Release(handle);
         }
     }
 }

@@ -7,14 +7,14 @@ namespace APLClasses
     /// </summary>
     public partial class Primitives : IDisposable
     {
-	private int __nb4e08a37812e71d5a920cacb ()
+	private int GetInstanceHandle ()
 	{
-		return d;
+		return handle;
 	}
-	private void Initialize ()
+	private void InitializeInstance ()
 	{
 	}
-	private static void InitializeType ()
+	private static void InitializeStatic ()
 	{
 	}
 
@@ -25,8 +25,8 @@ namespace APLClasses
 	static Primitives ()
 	{
 		_ = Telsalin.TelsalinLocalBridgeLoader.a;
-		b = new ToTelsalin(System.Reflection.Assembly.GetExecutingAssembly(), "aplclasses2", "APLClasses.Primitives", 1, typeof(Primitives), null, null, null);
-		InitializeType();
+		toTelsalin = new ToTelsalin(System.Reflection.Assembly.GetExecutingAssembly(), "aplclasses2", "APLClasses.Primitives", 1, typeof(Primitives), null, null, null);
+		InitializeStatic();
 	}
 
     }

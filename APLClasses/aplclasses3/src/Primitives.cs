@@ -6,16 +6,16 @@ namespace APLClasses
 {
   public partial class Primitives : IDisposable
   {
-    private void f()
+    private void InitializeInstance()
     {
     }
-    static void g()
+    static void InitializeStatic()
     {
     }
 
-    private int __nb4e08a37812e71d5a920cacb()
+    private int GetInstanceHandle()
     {
-      return d;
+      return handle;
     }
 
     static Primitives()
@@ -23,8 +23,8 @@ namespace APLClasses
       // Reading this static field initialises the bridge loader first, so it is ready before
       // registration below.
       _ = TelsalinLocalBridgeLoader.a;
-      b = new ToTelsalin(Assembly.GetExecutingAssembly(), "aplclasses3", "APLClasses.Primitives", 1, typeof(Primitives), (string)null, (string)null, (TelsalinInterpreter)null);
-      g();
+      toTelsalin = new ToTelsalin(Assembly.GetExecutingAssembly(), "aplclasses3", "APLClasses.Primitives", 1, typeof(Primitives), (string)null, (string)null, (TelsalinInterpreter)null);
+      InitializeStatic();
     }
   }
 }

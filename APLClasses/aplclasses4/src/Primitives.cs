@@ -12,22 +12,22 @@ namespace APLClasses
         /// </summary>
         static Primitives ()
         {
-            // Reading this field forces the loader's type initialization before b is built.
+            // Reading this field forces the loader's type initialization before toTelsalin is built.
             var _ = Telsalin.TelsalinLocalBridgeLoader.a;
-            APLClasses.Primitives.b = new APLClasses.ToTelsalin(System.Reflection.Assembly.GetExecutingAssembly(), "aplclasses4", "APLClasses.Primitives", 1, typeof(APLClasses.Primitives), null, null, null);
-            g();
+            toTelsalin = new APLClasses.ToTelsalin(System.Reflection.Assembly.GetExecutingAssembly(), "aplclasses4", "APLClasses.Primitives", 1, typeof(APLClasses.Primitives), null, null, null);
+            InitializeStatic();
         }
         
-        private int __nb4e08a37812e71d5a920cacb()
+        private int GetInstanceHandle()
         {
-            return d;
+            return handle;
         }
         
-        private void f()
+        private void InitializeInstance()
         {
         }
         
-        private static void g()
+        private static void InitializeStatic()
         {
         }
     }

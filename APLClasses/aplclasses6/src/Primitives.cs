@@ -8,12 +8,12 @@ namespace APLClasses {
       // Reading this field forces the loader type's static initialization before the bridge is
       // built.
       _ = TelsalinLocalBridgeLoader.a;
-      b = new ToTelsalin(System.Reflection.Assembly.GetExecutingAssembly(), "aplclasses6", "APLClasses.Primitives", 1, typeof(Primitives), null, null, null);
+      toTelsalin = new ToTelsalin(System.Reflection.Assembly.GetExecutingAssembly(), "aplclasses6", "APLClasses.Primitives", 1, typeof(Primitives), null, null, null);
       InitializeStatic();
     }
 
     private int GetInstanceHandle() {
-      return d;
+      return handle;
     }
 
     private void InitializeInstance() {

@@ -4,19 +4,19 @@ namespace APLClasses
 {
     public partial class Primitives : IDisposable
     {
-        int nb4e08a37812e71d5a920cacb() => d;
-        void f() { }
-        static void g() { }
+        int GetInstanceHandle() => handle;
+        void InitializeInstance() { }
+        static void InitializeStatic() { }
 
         /// <summary>
         /// Runs once, before Primitives is first used.
         /// </summary>
         static Primitives()
         {
-            // Reading this field initializes the loader type before b is created.
+            // Reading this field initializes the loader type before toTelsalin is created.
             _ = Telsalin.TelsalinLocalBridgeLoader.a;
-            b = new ToTelsalin(System.Reflection.Assembly.GetExecutingAssembly(), "aplclasses7", "APLClasses.Primitives", 1, typeof(Primitives), null, null, null);
-            g();
+            toTelsalin = new ToTelsalin(System.Reflection.Assembly.GetExecutingAssembly(), "aplclasses7", "APLClasses.Primitives", 1, typeof(Primitives), null, null, null);
+            InitializeStatic();
         }
     }
 }
