@@ -23,7 +23,7 @@ namespace APLClasses
       // Reading this static field initialises the bridge loader first, so it is ready before
       // registration below.
       _ = TelsalinLocalBridgeLoader.a;
-      toTelsalin = new ToTelsalin(Assembly.GetExecutingAssembly(), "aplclasses3", "APLClasses.Primitives", 1, typeof(Primitives), (string)null, (string)null, (TelsalinInterpreter)null);
+      toTelsalin = new ToTelsalin(Assembly.GetExecutingAssembly(), "aplclasses3", "APLClasses.Primitives", 1, typeof(Primitives), null, null, null);
       InitializeStatic();
     }
   }

@@ -1,5 +1,4 @@
 using System;
-using APLClasses;
 
 namespace APLClasses
 {
@@ -13,8 +12,8 @@ namespace APLClasses
         static Primitives ()
         {
             // Reading this field forces the loader's type initialization before toTelsalin is built.
-            var _ = Telsalin.TelsalinLocalBridgeLoader.a;
-            toTelsalin = new APLClasses.ToTelsalin(System.Reflection.Assembly.GetExecutingAssembly(), "aplclasses4", "APLClasses.Primitives", 1, typeof(APLClasses.Primitives), null, null, null);
+            _ = Telsalin.TelsalinLocalBridgeLoader.a;
+            toTelsalin = new ToTelsalin(System.Reflection.Assembly.GetExecutingAssembly(), "aplclasses4", "APLClasses.Primitives", 1, typeof(Primitives), null, null, null);
             InitializeStatic();
         }
         

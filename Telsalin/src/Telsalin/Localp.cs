@@ -423,7 +423,7 @@ namespace Telsalin
         public SByte pocktoint8(int[] index)
         {
             int i = this.pocktoint32(index);
-            if ((i >= -128) && i <= 127) return (SByte)i;
+            if ((i >= SByte.MinValue) && i <= SByte.MaxValue) return (SByte)i;
             throw new System.OverflowException();
         }
 
@@ -468,22 +468,22 @@ namespace Telsalin
 
         public object pocktoobj(int index)
         {
-            return pocktoobj((ulong)index, (System.Type)null);
+            return pocktoobj((ulong)index, null);
         }
 
         public object pocktoobj(ulong index)
         {
-            return pocktoobj(index, (System.Type)null);
+            return pocktoobj(index, null);
         }
 
         public object pocktoobj(int[] index)
         {
-            return pocktoobj(index, (System.Type)null);
+            return pocktoobj(index, null);
         }
 
         public object pocktoobj(ulong[] index)
         {
-            return pocktoobj(index, (System.Type)null);
+            return pocktoobj(index, null);
         }
 
         public object pocktoobj(System.Type t)
@@ -621,52 +621,52 @@ namespace Telsalin
         /// </summary>
         public IntPtr int16topock(Int16 i)
         {
-            return int32topock((Int32)i, null_index());
+            return int32topock(i, null_index());
         }
 
         public IntPtr int16topock(Int16 i, int index)
         {
-            return int32topock((Int32)i, new ulong[1] { (ulong)index });
+            return int32topock(i, new ulong[1] { (ulong)index });
         }
 
         public IntPtr int16topock(Int16 i, ulong index)
         {
-            return int32topock((Int32)i, new ulong[1] { index });
+            return int32topock(i, new ulong[1] { index });
         }
 
         public IntPtr int16topock(Int16 i, int[] index)
         {
-            return int32topock((Int32)i, new_shape(index));
+            return int32topock(i, new_shape(index));
         }
 
         public IntPtr int16topock(Int16 i, ulong[] index)
         {
-            return int32topock((Int32)i, index);
+            return int32topock(i, index);
         }
 
         public IntPtr int8topock(SByte i)
         {
-            return int32topock((Int32)i, null_index());
+            return int32topock(i, null_index());
         }
 
         public IntPtr int8topock(SByte i, int index)
         {
-            return int32topock((Int32)i, new ulong[1] { (ulong)index });
+            return int32topock(i, new ulong[1] { (ulong)index });
         }
 
         public IntPtr int8topock(SByte i, ulong index)
         {
-            return int32topock((Int32)i, new ulong[1] { index });
+            return int32topock(i, new ulong[1] { index });
         }
 
         public IntPtr int8topock(SByte i, int[] index)
         {
-            return int32topock((Int32)i, new_shape(index));
+            return int32topock(i, new_shape(index));
         }
 
         public IntPtr int8topock(SByte i, ulong[] index)
         {
-            return int32topock((Int32)i, index);
+            return int32topock(i, index);
         }
 
         public IntPtr booltopock([MarshalAs(UnmanagedType.U1)] bool i)
