@@ -20,7 +20,7 @@ public class AssemblyCache
             // Dictionary cannot be written to while its Keys are being enumerated.
             foreach (var a in assemblyDict.Keys)
             {
-                tmpDict.Add(a, Globals.CCCheck(a));
+                tmpDict.Add(a, new AssemblyMetaDataCache(a));
             }
             // Only runs once per instance, when the cache was created without metadata and a
             // search needs it first; any later call returns at once.
@@ -55,7 +55,7 @@ public class AssemblyCache
                     }
                     else
                     {
-                        assemblyDict.Add(tmpAssembly, Globals.CCCheck(tmpAssembly));
+                        assemblyDict.Add(tmpAssembly, new AssemblyMetaDataCache(tmpAssembly));
                     }
                 }
             }
@@ -155,7 +155,6 @@ public class AssemblyCache
         AssemblyMetaDataCache tmpCache = null;
 
         InitMetaDataCache();
-        tmpCache = null;
         // Members are only listed for types whose assembly is in the cache. The lookup result is
         // not used beyond that; the static GetMembers does the work.
         if (assemblyDict.TryGetValue(t.Assembly, out tmpCache))
@@ -163,8 +162,6 @@ public class AssemblyCache
             AssemblyMetaDataCache.GetMembers(t, mTypes, bFlags,
                                              sPattern, sRetn);
         }
-
-        return;
     }
 
     public void FilterDynamicAssemblies(AssemblyBuilder assemblyBuilder,
@@ -194,8 +191,6 @@ public class AssemblyCache
             // The builder is added with no metadata; one that is already a key is skipped.
             assemblyDict.Add(assemblyBuilder, null);
         }
-
-        return;
     }
 
 }

@@ -61,14 +61,3 @@ public class AssemblyMetaDataCache
         }
     }
 }
-
-public static class Globals
-{
-    /// <summary>
-    /// The metadata cache of assembly a.
-    /// </summary>
-    public static AssemblyMetaDataCache CCCheck(Assembly a)
-    {
-        return new AssemblyMetaDataCache(a);
-    }
-}
